@@ -1,0 +1,6 @@
+-- Network模块
+Network = {}
+
+function Network.Unload()
+    print('Network.Unload')
+end

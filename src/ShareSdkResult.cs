@@ -1,0 +1,7 @@
+public enum ShareSdkResult
+{
+    None,
+    Success,
+    Cancel,
+    Fail,
+}

@@ -1,0 +1,10 @@
+using System.Collections.Generic;
+
+namespace SimpleFramework.Manager
+{
+    public class ThreadEvent
+    {
+        public string Key;
+        public List<object> evParams = new List<object>();
+    }
+}

@@ -1,0 +1,44 @@
+// Android 本地通知插件（LocalNotification）的替身：到时在控制台显示通知
+using System.Collections.Generic;
+using System.Threading;
+using UnityEngine;
+
+public class LocalNotification
+{
+    public enum NotificationExecuteMode { Inexact, Exact, ExactAndAllowWhileIdle }
+
+    public static Dictionary<int, long> scheduled = new Dictionary<int, long>();    //id -> 延迟(秒)
+    static Dictionary<int, Timer> mTimers = new Dictionary<int, Timer>();
+
+    public static void SendNotification(int id, long delay, string title, string message, Color32 bgColor, bool sound, bool vibrate, bool lights, string bigIcon, NotificationExecuteMode executeMode)
+    {
+        lock (mTimers)
+        {
+            CancelNotification(id);
+            scheduled[id] = delay;
+            mTimers[id] = new Timer(delegate
+            {
+                lock (mTimers)
+                {
+                    if (!scheduled.Remove(id)) return;
+                    mTimers.Remove(id);
+                }
+                System.Console.WriteLine("通知 " + title + ": " + message);
+            }, null, delay * 1000, Timeout.Infinite);
+        }
+    }
+
+    public static void CancelNotification(int id)
+    {
+        lock (mTimers)
+        {
+            Timer timer;
+            if (mTimers.TryGetValue(id, out timer))
+            {
+                timer.Dispose();
+                mTimers.Remove(id);
+            }
+            scheduled.Remove(id);
+        }
+    }
+}
