@@ -121,13 +121,14 @@ namespace UnityEngine
             {
                 foreach (MethodInfo method in type.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if (method.Name != methodName || method.GetParameters().Length != args.Length)
+                    int count = method.GetParameters().Length;
+                    if (method.Name != methodName || (count != args.Length && count != 0))
                     {
                         continue;
                     }
                     try
                     {
-                        method.Invoke(this, args);
+                        method.Invoke(this, count == 0 ? null : args);     //无参函数也收得到带参数的消息
                     }
                     catch (TargetInvocationException e)
                     {
