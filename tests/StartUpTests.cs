@@ -21,7 +21,7 @@ namespace Game.Tests
                 "../outside.lua|0|1",
             });
             StartGame(server);
-            RunUntil(delegate { return Logged("有2个文件需要更新"); });
+            RunUntil(delegate { return Logged("有2个文件需要更新，共0.000MB"); });
             Assert.True(File.Exists(Util.DataPath + "lua/View/SharePanel.lua"));
             Input.Enter("");
             RunUntil(delegate { return Logged("hasAccount = False   platformType = 13"); });
