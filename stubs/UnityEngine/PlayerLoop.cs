@@ -8,7 +8,7 @@ namespace UnityEngine
 {
     public static class PlayerLoop
     {
-        public static int frameCount = 0;
+        internal static int frameCount = 0;
         static Queue<string[]> mMessages = new Queue<string[]>();
         static bool mReadingConsole = false;
 
