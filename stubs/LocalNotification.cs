@@ -5,7 +5,7 @@ using UnityEngine;
 
 public class LocalNotification
 {
-    public enum NotificationExecuteMode { Inexact, Exact, ExactAndAllowWhileIdle }
+    public enum NotificationExecuteMode { Inexact }
 
     public static Dictionary<int, long> scheduled = new Dictionary<int, long>();    //id -> 延迟(秒)
     static Dictionary<int, Timer> mTimers = new Dictionary<int, Timer>();

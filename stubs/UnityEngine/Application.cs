@@ -6,7 +6,7 @@ namespace UnityEngine
 {
     public enum RuntimePlatform { WindowsEditor, OSXEditor, IPhonePlayer, Android }
 
-    public enum LogType { Error, Assert, Warning, Log, Exception }
+    public enum LogType { Error, Warning, Log }
 
     public enum KeyCode { Return, Escape }
 
