@@ -225,7 +225,7 @@ namespace SimpleFramework.Manager
 
             string dataPath = Util.DataPath;  //数据目录
             string url = ResourceUrl + "Android/";
-            string random = DateTime.Now.ToString("yyyymmddhhmmss");
+            string random = DateTime.Now.ToString("yyyyMMddHHmmss");
             string listUrl = url + "files.txt?v=" + random;
 
             Debug.LogWarning("LoadUpdate---->>>" + listUrl);
@@ -471,7 +471,7 @@ namespace SimpleFramework.Manager
                 CleanNotification_Step2();
             }
 
-            if (Input.GetKeyDown(KeyCode.Escape))
+            if (Input.GetKeyDown(KeyCode.Escape) && Application.platform == RuntimePlatform.Android)
             {
                 showEndGameDialog();
             }
@@ -573,10 +573,19 @@ namespace SimpleFramework.Manager
 
         public void NotificationMessage(string message, DateTime newDate, bool isRepeatDay)
         {
+            while (isRepeatDay && newDate <= System.DateTime.Now)
+            {
+                newDate = newDate.AddDays(1);   // 每天重复的通知，今天的时间已过就从明天开始
+            }
             if (newDate > System.DateTime.Now) 
             {
                 ++mNotifyCount;
                 long delay = (long)(newDate - System.DateTime.Now).TotalSeconds;
+                if (isRepeatDay)
+                {
+                    LocalNotification.SendRepeatingNotification(mNotifyCount, delay, 24 * 60 * 60, "妖怪手帐", message, new Color32(0xff, 0x44, 0x44, 0xff), true, true, true, "", LocalNotification.NotificationExecuteMode.Inexact);
+                    return;
+                }
                 LocalNotification.SendNotification
                     (   mNotifyCount
                     ,   delay                           // 相对时间(秒)
@@ -920,7 +929,7 @@ namespace SimpleFramework.Manager
                 string uid = Convert.ToString(userInfo["channeluserid"]);
                 string token = Convert.ToString(userInfo["token"]);
                 string productCode = Convert.ToString(userInfo["productcode"]);
-                if(channelID == null || uid == null || token == null || productCode == null)
+                if(string.IsNullOrEmpty(channelID) || string.IsNullOrEmpty(uid) || string.IsNullOrEmpty(token) || string.IsNullOrEmpty(productCode))
                 {
                     Debug.Log("YijieLoginCallback: userinfo JSON format error");
                     OnForceUserLogout("登录失败");
@@ -985,9 +994,18 @@ namespace SimpleFramework.Manager
                 return false;
             }
 
-            WebClient wc = new WebClient();
-            byte[] bRet = wc.DownloadData(url);
-            
+            byte[] bRet;
+            using (WebClient wc = new WebClient())
+            {
+                try
+                {
+                    bRet = wc.DownloadData(url);
+                }
+                catch (WebException)
+                {
+                    return false;   // 网络错误或超时，校验失败
+                }
+            }
             string checkResult = Encoding.UTF8.GetString(bRet);
             Debug.Log("LoginCheck result:" + checkResult);
 

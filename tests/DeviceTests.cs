@@ -15,6 +15,9 @@ namespace Game.Tests
             GameManager.Instance.NotificationMessage("past", DateTime.Now.AddHours(-1), false);
             Assert.Single(LocalNotification.scheduled);
             Assert.InRange(LocalNotification.scheduled[1], 58, 60);
+            GameManager.Instance.NotificationMessage("daily", DateTime.Now.AddHours(-1), true);
+            Assert.InRange(LocalNotification.scheduled[2], 23 * 60 * 60 - 2, 23 * 60 * 60);
+            Assert.Equal(24 * 60 * 60, LocalNotification.repeating[2]);
             GameObject.Find("GameManager").SendMessage("OnApplicationPause", false);
             Assert.Empty(LocalNotification.scheduled);
         }

@@ -84,6 +84,10 @@ namespace Game.Tests
                 SimpleFramework.Manager.GameManager.Instance.YijieLogout();
                 PlayerLoop.Frame();
                 Assert.True(Logged("OnForceUserLogout: 用户登出账号"));
+
+                listener.Stop();
+                LoginCallback("{\"result\":\"1\",\"userinfo\":{\"channelid\":\"c\",\"channeluserid\":\"other\",\"token\":\"t\",\"productcode\":\"p\"}}");
+                Assert.True(Logged("OnForceUserLogout: 登录失败"));
             }
             finally
             {
