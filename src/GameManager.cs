@@ -581,14 +581,10 @@ namespace SimpleFramework.Manager
             {
                 ++mNotifyCount;
                 long delay = (long)(newDate - System.DateTime.Now).TotalSeconds;
-                if (isRepeatDay)
-                {
-                    LocalNotification.SendRepeatingNotification(mNotifyCount, delay, 24 * 60 * 60, "妖怪手帐", message, new Color32(0xff, 0x44, 0x44, 0xff), true, true, true, "", LocalNotification.NotificationExecuteMode.Inexact);
-                    return;
-                }
                 LocalNotification.SendNotification
                     (   mNotifyCount
                     ,   delay                           // 相对时间(秒)
+                    ,   isRepeatDay ? 24 * 60 * 60 : 0  // 重复间隔(秒)，0为不重复
                     ,   "妖怪手帐"                     // title
                     ,   message                         // message
                     ,   new Color32(0xff, 0x44, 0x44, 0xff)

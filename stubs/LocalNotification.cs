@@ -11,15 +11,10 @@ public class LocalNotification
     public static Dictionary<int, long> repeating = new Dictionary<int, long>();    //id -> 重复间隔(秒)
     static Dictionary<int, Timer> mTimers = new Dictionary<int, Timer>();
 
-    public static void SendNotification(int id, long delay, string title, string message, Color32 bgColor, bool sound, bool vibrate, bool lights, string bigIcon, NotificationExecuteMode executeMode)
-    {
-        SendRepeatingNotification(id, delay, 0, title, message, bgColor, sound, vibrate, lights, bigIcon, executeMode);
-    }
-
     /// <summary>
     /// interval 是重复间隔(秒)，0 为不重复
     /// </summary>
-    public static void SendRepeatingNotification(int id, long delay, long interval, string title, string message, Color32 bgColor, bool sound, bool vibrate, bool lights, string bigIcon, NotificationExecuteMode executeMode)
+    public static void SendNotification(int id, long delay, long interval, string title, string message, Color32 bgColor, bool sound, bool vibrate, bool lights, string bigIcon, NotificationExecuteMode executeMode)
     {
         lock (mTimers)
         {
