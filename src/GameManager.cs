@@ -225,8 +225,8 @@ namespace SimpleFramework.Manager
 
             string dataPath = Util.DataPath;  //数据目录
             string url = ResourceUrl + "Android/";
-            string random = DateTime.Now.ToString("yyyyMMddHHmmss");
-            string listUrl = url + "files.txt?v=" + random;
+            string timeStamp = DateTime.Now.ToString("yyyyMMddHHmmss");
+            string listUrl = url + "files.txt?v=" + timeStamp;
 
             Debug.LogWarning("LoadUpdate---->>>" + listUrl);
 
@@ -270,7 +270,7 @@ namespace SimpleFramework.Manager
                     Directory.CreateDirectory(path);
                 }
                 //构建服务器文件路径
-                string fileUrl = url + keyValue[0] + "?v=" + random;
+                string fileUrl = url + keyValue[0] + "?v=" + timeStamp;
                 //判断是否是相同文件
                 GameStartUI.Instance.SetInfo("正在校验文件", Path.GetFileNameWithoutExtension(keyValue[0]));
                 bool canUpdate = !File.Exists(localfile);  //如果本地不存在改文件，直接执行更新
@@ -432,13 +432,13 @@ namespace SimpleFramework.Manager
             object[] objs = CallMethod("LuaScriptPanel");   //开始加载lua里所有面板
             foreach (object classPath in objs)
             {
-                string temp_ = classPath.ToString().Trim();
-                if (string.IsNullOrEmpty(temp_))
+                string panelName = classPath.ToString().Trim();
+                if (string.IsNullOrEmpty(panelName))
                 {
                     continue;
                 }
-                temp_ = temp_ + "Panel";
-                LuaManager.DoFile("View/" + temp_);
+                panelName = panelName + "Panel";
+                LuaManager.DoFile("View/" + panelName);
             }
 
             CallMethod("OnInitOK", this.gameObject);   //初始化完成
