@@ -207,8 +207,6 @@ namespace SimpleFramework.Manager
 
             yield return new WaitForSeconds(0.1f);
 
-            message = string.Empty;
-
             //释放完成，开始启动更新资源
             StartCoroutine(OnUpdateResource());
         }
@@ -278,10 +276,9 @@ namespace SimpleFramework.Manager
                 {
                     //需要将服务器Md5和本地Md5比较，不一致就需要更新
                     string remoteMd5 = keyValue[1].Trim();
-                    object[] param = new object[] { localfile, remoteMd5 };
                     ThreadEvent ev = new ThreadEvent();
                     ev.Key = "CheckMD5";
-                    ev.evParams.AddRange(param);
+                    ev.evParams.AddRange(new object[] { localfile, remoteMd5 });
                     ThreadManager.AddEvent(ev, OnThreadCompleted);  //计算文件csm
                     toCheckMD5Files.Add(localfile);
                     updateMap.Add(localfile, new UpdateFileInfo(fileUrl, double.Parse(keyValue[2].Trim()))); 
@@ -364,10 +361,9 @@ namespace SimpleFramework.Manager
 
         void BeginDownload(string url, string file)
         {     //线程下载
-            object[] param = new object[] { url, file };
             ThreadEvent ev = new ThreadEvent();
             ev.Key = "UpdateDownload";
-            ev.evParams.AddRange(param);
+            ev.evParams.AddRange(new object[] { url, file });
             ThreadManager.AddEvent(ev, OnThreadCompleted);   //线程完成后返回
         }
 
@@ -751,8 +747,7 @@ namespace SimpleFramework.Manager
         public AndroidJavaObject GetJavaActivity()
         {
             AndroidJavaClass playerClass = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
-            AndroidJavaObject javaActivity = playerClass.GetStatic<AndroidJavaObject>("currentActivity");
-            return javaActivity;
+            return playerClass.GetStatic<AndroidJavaObject>("currentActivity");
         }
 
         private void showEndGameDialog()
@@ -769,8 +764,7 @@ namespace SimpleFramework.Manager
             if (Application.platform == RuntimePlatform.Android)
             {
                 AndroidJavaObject javaActivity = GetJavaActivity();
-                string versionName = javaActivity.Call<string>("getManifestVersionName");
-                return versionName;
+                return javaActivity.Call<string>("getManifestVersionName");
             }
             else
             {
@@ -783,8 +777,7 @@ namespace SimpleFramework.Manager
             if (Application.platform == RuntimePlatform.Android)
             {
                 AndroidJavaObject javaActivity = GetJavaActivity();
-                int versionCode = javaActivity.Call<int>("getManifestVersionCode");
-                return versionCode;
+                return javaActivity.Call<int>("getManifestVersionCode");
             }
             else
             {
@@ -826,8 +819,7 @@ namespace SimpleFramework.Manager
             if (Application.platform == RuntimePlatform.Android)
             {
                 AndroidJavaObject javaActivity = GetJavaActivity();
-                string ret = javaActivity.Call<string>("refresh3rdPlatformLoginInfo", platformID);
-                return ret;
+                return javaActivity.Call<string>("refresh3rdPlatformLoginInfo", platformID);
             }
             else
             {
@@ -948,9 +940,7 @@ namespace SimpleFramework.Manager
                     {
                         CallMethod("ClearUserData");
                     }
-                    int platformType = 0;
-                    // 统一platformType
-                    platformType = 13;
+                    int platformType = 13;     // 统一platformType
                     LuaEnterGame(platformType, /*accountName*/uid, /*token*/token, string.Empty);
                 }
                 lastLoginChannelUserId = uid;
@@ -1032,7 +1022,7 @@ namespace SimpleFramework.Manager
                     sb.Append("%" + Convert.ToString(byStr[i], 16));
                 }
             }
-            return (sb.ToString());
+            return sb.ToString();
         }
 
     }
